@@ -16,6 +16,8 @@ public class FollowerEnemy : MonoBehaviour
     /// </summary>
     public int StartX = 10;
     public int StartY = 10;
+
+    private bool frozen;
     
     // Start is called before the first frame update
     void Start()
@@ -26,6 +28,11 @@ public class FollowerEnemy : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        if (frozen)
+        {
+            return;
+        }
+
         // Fetched every frame; MoveTo relies on it, so Grid must carry a GameManager.
         GameManager = Grid.GetComponent<GameManager>();
         currentMove += Time.deltaTime;
@@ -88,6 +95,14 @@ public class FollowerEnemy : MonoBehaviour
         // Local position, so the grid cell matches world units only while the parent is unscaled
         // at the origin.
         transform.localPosition = new Vector3(StartX, StartY, -1);
+    }
+
+    /// <summary>
+    /// Sent by the freeze pick-up (TimerScript) when the freeze starts and when it ends.
+    /// </summary>
+    void ToggleFreeze()
+    {
+        frozen = !frozen;
     }
 
     void OnTriggerEnter2D(Collider2D collision)

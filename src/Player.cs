@@ -111,6 +111,7 @@ public class Player : MonoBehaviour
         this.LoadLives();
         print("HP: " + hitPoints);
         print("L: " + playerLives);
+        this.SetInicialPosition();
     }
 
     // Update is called once per frame
@@ -280,7 +281,7 @@ public class Player : MonoBehaviour
 
     void SwipeInput(Vector2 direction)
     {
-        // Dominant axis wins; an exact diagonal or a zero vector gives None.
+        // Dominant axis wins; an exact diagonal or a zero vector leaves the keyboard's direction.
         if(Mathf.Abs(direction.x) > Mathf.Abs(direction.y))
         {
             if (direction.x > 0)
@@ -301,12 +302,6 @@ public class Player : MonoBehaviour
             {
                 nextDirection = Direction.Down;
             }
-        }
-        else
-        {
-            // SwipeInput.direction keeps its last value until the next swipe, so the same
-            // direction is re-requested every frame.
-            nextDirection = Direction.None;
         }
     }
 

@@ -29,6 +29,8 @@ public class SkeletonBehavior : MonoBehaviour
     public bool CanDamage = true;
     public Vector2[] Trajectoria = { new Vector2(0, 0), new Vector2(0, 0) };
 
+    private bool frozen;
+
     void Move()
     {
         // Step is speed plus deltaTime, not a product, so the pace depends on frame rate.
@@ -45,6 +47,10 @@ public class SkeletonBehavior : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        if (frozen)
+        {
+            return;
+        }
        
         // Exact equality is reached because MoveTowards lands on the target once close enough.
         if(targetPosition == this.transform.position)
@@ -58,5 +64,13 @@ public class SkeletonBehavior : MonoBehaviour
             }
         }
         this.Move();
+    }
+
+    /// <summary>
+    /// Sent by the freeze pick-up (TimerScript) when the freeze starts and when it ends.
+    /// </summary>
+    void ToggleFreeze()
+    {
+        frozen = !frozen;
     }
 }
