@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using Xunit;
 
 // The stand-in's scene, frames and PlayerPrefs are shared.
