@@ -145,10 +145,11 @@ public class Player : MonoBehaviour
             rend.sprite = Down;
         }
         
-        // Swipe runs after keyboard and overwrites nextDirection, so a held key loses to any
-        // stored swipe.
+        // Swipe runs after keyboard and overwrites nextDirection, so a held key loses to a
+        // stored swipe; the swipe is cleared once read.
         KeyboardInput();
         SwipeInput(swipeInput.direction);
+        swipeInput.direction = Vector2.zero;
 
         // These flags latch until a slide is accepted, so a turn pressed early is taken at the
         // next corner.
@@ -242,8 +243,9 @@ public class Player : MonoBehaviour
 
             Vector2 touchDeltaPos = Input.GetTouch(0).position;
 
-            // Counts every frame a single touch is held, not once per tap.
-            ContadorAreiaMovedica++;
+            // Counts once per tap, on the frame the touch begins.
+            if (Input.GetTouch(0).phase == TouchPhase.Began)
+                ContadorAreiaMovedica++;
         }
 
         if (Input.touchCount == 2)

@@ -20,7 +20,7 @@ public class SkeletonBehavior : MonoBehaviour
     public bool andaNaHorizontal = true;
 
     [SerializeField]
-    private float speed = 0.03f;
+    private float speed = 2.8f;
 
     public int StartX = 10;
     public int StartY = 10;
@@ -33,8 +33,8 @@ public class SkeletonBehavior : MonoBehaviour
 
     void Move()
     {
-        // Step is speed plus deltaTime, not a product, so the pace depends on frame rate.
-        transform.position = Vector3.MoveTowards(transform.position, targetPosition, speed + Time.deltaTime);
+        // Speed is in units a second, so the pace does not depend on frame rate.
+        transform.position = Vector3.MoveTowards(transform.position, targetPosition, speed * Time.deltaTime);
     }
 
     // Start is called before the first frame update

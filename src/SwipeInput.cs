@@ -17,7 +17,7 @@ public class SwipeInput : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
     public void OnPointerUp(PointerEventData eventData)
     {
         Vector2 upPosition = eventData.position;
-        // In screen pixels; not cleared after being read, so it stays until the next swipe.
+        // In screen pixels; the player clears it once read.
         direction = upPosition - pointerDownPosition;        
     }
 }

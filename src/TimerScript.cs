@@ -25,7 +25,7 @@ public class TimerScript : MonoBehaviour
             {
                 try
                 {
-                    allObjects[i].SendMessage("ToggleFreeze");
+                    allObjects[i].SendMessage("ToggleFreeze", SendMessageOptions.DontRequireReceiver);
                 }
                 catch
                 {
@@ -52,7 +52,7 @@ public class TimerScript : MonoBehaviour
         {
             try
             {
-                allObjects[i].SendMessage("ToggleFreeze");
+                allObjects[i].SendMessage("ToggleFreeze", SendMessageOptions.DontRequireReceiver);
             }
             catch
             {

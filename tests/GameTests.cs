@@ -78,6 +78,9 @@ public class GameTests : IDisposable
         Input.axes["Horizontal"] = 1;
         Play("swipe 30 200", "wait 2");
         Assert.Equal(new Vector3(1, 4, 0), Position(level.Player));
+        // Once read, the swipe leaves the keys to steer.
+        Play("down", "wait 2");
+        Assert.Equal(new Vector3(1, 1, 0), Position(level.Player));
     }
 
     [Fact]

@@ -66,6 +66,11 @@ namespace UnityEngine
                 Engine.Call(component, methodName, args);
         }
 
+        /// <summary>
+        /// A missing receiver is never an error here.
+        /// </summary>
+        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName);
+
         public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
 
         public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.scene.Where(o => o.tag == tag).ToArray();

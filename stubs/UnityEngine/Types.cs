@@ -50,6 +50,8 @@ namespace UnityEngine
     {
         public float x, y;
 
+        public static Vector2 zero => new Vector2(0, 0);
+
         public Vector2(float x, float y)
         {
             this.x = x;
@@ -101,9 +103,14 @@ namespace UnityEngine
 
     public enum KeyCode { Z, LeftShift }
 
+    public enum SendMessageOptions { DontRequireReceiver }
+
+    public enum TouchPhase { Began }
+
     public struct Touch
     {
         public Vector2 position;
+        public TouchPhase phase;
     }
 
     /// <summary>
