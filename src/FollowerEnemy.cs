@@ -22,7 +22,7 @@ public class FollowerEnemy : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        MovePlayer(StartX, StartY);
+        MoveEnemy(StartX, StartY);
     }
 
     // Update is called once per frame
@@ -47,13 +47,13 @@ public class FollowerEnemy : MonoBehaviour
     }
     void MoveTo()
     {
-        int posIzquierda = GameManager.FindCostMovementMatrix(StartX, StartY);
+        int posActual = GameManager.FindCostMovementMatrix(StartX, StartY);
         int curIzquierda = GameManager.FindCostMovementMatrix(StartX - 1, StartY);
         int curDerecha = GameManager.FindCostMovementMatrix(StartX + 1, StartY);
         int curArriba = GameManager.FindCostMovementMatrix(StartX, StartY - 1);
         int curAbajo = GameManager.FindCostMovementMatrix(StartX, StartY + 1);
         // Index 0 is the current cell; if nothing is strictly cheaper the enemy stays put.
-        int[] direciones = {posIzquierda, curIzquierda, curDerecha, curArriba, curAbajo };
+        int[] direciones = {posActual, curIzquierda, curDerecha, curArriba, curAbajo };
 
         int minIndex = 0;
         // Strict less-than keeps the first minimum on ties, so left beats right beats up beats
@@ -70,16 +70,16 @@ public class FollowerEnemy : MonoBehaviour
         switch (minIndex)
         {
             case 1:
-                MovePlayer(StartX-1, StartY);
+                MoveEnemy(StartX-1, StartY);
                 break;
             case 2:
-                MovePlayer(StartX + 1, StartY);
+                MoveEnemy(StartX + 1, StartY);
                 break;
             case 3:
-                MovePlayer(StartX, StartY - 1);
+                MoveEnemy(StartX, StartY - 1);
                 break;
             case 4:
-                MovePlayer(StartX, StartY + 1);
+                MoveEnemy(StartX, StartY + 1);
                 break;
         }
     }
@@ -87,7 +87,7 @@ public class FollowerEnemy : MonoBehaviour
     /// <summary>
     /// Takes grid coordinates; z of -1 keeps the enemy in front of the tiles.
     /// </summary>
-    public void MovePlayer(int X, int Y)
+    public void MoveEnemy(int X, int Y)
     {
         this.StartX = X;
         this.StartY = Y;

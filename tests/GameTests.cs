@@ -50,9 +50,9 @@ public class GameTests : IDisposable
     {
         Vector3 at = Position(level.Player);
         FollowerEnemy follower = level.Follower.GetComponent<FollowerEnemy>();
-        follower.MovePlayer(0, 0);
+        follower.MoveEnemy(0, 0);
         Engine.Step();
-        follower.MovePlayer(Mathf.RoundToInt(at.x), Mathf.RoundToInt(at.y));
+        follower.MoveEnemy(Mathf.RoundToInt(at.x), Mathf.RoundToInt(at.y));
         Engine.Step();
     }
 
