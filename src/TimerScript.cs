@@ -37,11 +37,11 @@ public class TimerScript : MonoBehaviour
             // hasBeenActivated is needed.
             this.gameObject.transform.parent.gameObject.GetComponent<SpriteRenderer>().sprite = null;
 
-            StartCoroutine(Example());
+            StartCoroutine(EndFreeze());
             
         }
     }
-    IEnumerator Example()
+    IEnumerator EndFreeze()
     {
         // The coroutine runs on this component, so it must stay enabled for the five seconds or
         // the second toggle never happens.
