@@ -18,12 +18,12 @@ public class Bomb : MonoBehaviour
 
         foreach (GameObject enemy in enemies)
         {
-            Vector3 bombPostion = this.gameObject.transform.position;
+            Vector3 bombPosition = this.gameObject.transform.position;
             Vector3 enemyPosition = enemy.transform.position;
-            Debug.Log("Enemy distance." + Vector3.Distance(bombPostion, enemyPosition));
+            Debug.Log("Enemy distance." + Vector3.Distance(bombPosition, enemyPosition));
 
             // Strict less-than: an enemy exactly ExplosionRadius away, e.g. 3.0 units, survives.
-            if (Vector3.Distance(bombPostion, enemyPosition) < ExplosionRadius) {
+            if (Vector3.Distance(bombPosition, enemyPosition) < ExplosionRadius) {
                 Destroy(enemy);
                 Debug.Log("Enemy destroyed.");
             }
