@@ -120,24 +120,24 @@ public class Player : MonoBehaviour
         // Reset every frame, so the speed of zero set in KeyboardInput lasts only until the next
         // frame.
         speed = normalSpeed;
-        float xa = targetPosition.x - transform.position.x;
-        float ya = targetPosition.y - transform.position.y;
+        float deltaX = targetPosition.x - transform.position.x;
+        float deltaY = targetPosition.y - transform.position.y;
 
         if (IsMoving())
         {
             if (IsMovingHorizontally())
             {
-                if (xa > 0)
+                if (deltaX > 0)
                     rend.sprite = Right;
-                if (xa < 0)
+                if (deltaX < 0)
                     rend.sprite = Left;
             }
 
             if (IsMovingVertically())
             {
-                if (ya > 0)
+                if (deltaY > 0)
                     rend.sprite = Up;
-                if (ya < 0)
+                if (deltaY < 0)
                     rend.sprite = Down;
             }
         }else{
@@ -185,23 +185,23 @@ public class Player : MonoBehaviour
         {
             if (IsTryGoing(directionEnum))
             {
-                bool tmp = true;
+                bool isValid = true;
 
                 // A new direction is accepted when it lies along the current axis, or when within
                 // 0.1 units of a cell centre, so turns never start between cells.
                 if( IsInDirection(directionEnum, currentRoundedPosition) || Vector3.Distance(transform.position, currentRoundedPosition) <= 0.1f)
                 {
-                    if(gameManager.CanMove(AddToPositionWithDirection(playerCurrentX, playerCurrentY, 1, directionEnum, ref tmp)))
+                    if(gameManager.CanMove(AddToPositionWithDirection(playerCurrentX, playerCurrentY, 1, directionEnum, ref isValid)))
                     {
                         int plus = 1;
                         // Extends one cell at a time while open; e.g. three free cells give plus =
                         // 3 and the target three cells away.
-                        while (gameManager.CanMove(AddToPositionWithDirection(playerCurrentX, playerCurrentY, plus + 1, directionEnum, ref tmp)))
+                        while (gameManager.CanMove(AddToPositionWithDirection(playerCurrentX, playerCurrentY, plus + 1, directionEnum, ref isValid)))
                         {
                             plus++;
                         }
 
-                        targetPosition = AddToPositionWithDirection((float)playerCurrentX, (float)playerCurrentY, (float)plus, directionEnum, ref tmp);
+                        targetPosition = AddToPositionWithDirection((float)playerCurrentX, (float)playerCurrentY, (float)plus, directionEnum, ref isValid);
                         bDidInputValid = true;
                     }
                 }
@@ -240,8 +240,6 @@ public class Player : MonoBehaviour
         if (Input.touchCount == 1)
         {
             //execute single touch commands
-
-            Vector2 touchDeltaPos = Input.GetTouch(0).position;
 
             // Counts once per tap, on the frame the touch begins.
             if (Input.GetTouch(0).phase == TouchPhase.Began)
@@ -434,9 +432,7 @@ public class Player : MonoBehaviour
         float minX = target.x < transform.position.x ? target.x : transform.position.x;
         float maxX = target.x > transform.position.x ? target.x : transform.position.x;
 
-        bool val = maxX - minX >= epsilon;
-
-        return val;
+        return maxX - minX >= epsilon;
     }
 
     bool IsMovingVertically()
@@ -450,9 +446,7 @@ public class Player : MonoBehaviour
         float minY = target.y < transform.position.y ? target.y : transform.position.y;
         float maxY = target.y > transform.position.y ? target.y : transform.position.y;
 
-        bool val = maxY - minY >= epsilon;
-
-        return val;
+        return maxY - minY >= epsilon;
     }
 
     /// <summary>

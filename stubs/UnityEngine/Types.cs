@@ -109,7 +109,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public Vector2 position;
         public TouchPhase phase;
     }
 
