@@ -9,8 +9,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The level as the start builds it, played with the start's typed commands: one test a job of
-/// ../shared/JOBS.md, then the rules that the jobs rest on.
+/// The level as the start builds it, played with the start's typed commands: one test for each
+/// thing the game does, then the rules that those rest on.
 /// </summary>
 public class GameTests : IDisposable
 {
@@ -57,14 +57,14 @@ public class GameTests : IDisposable
     }
 
     [Fact]
-    public void Job01_PlayerStandsOnTheStartCellUntilInput()
+    public void PlayerStandsOnTheStartCellUntilInput()
     {
         Play("wait 1");
         Assert.Equal(new Vector3(gameManager.startX, gameManager.startY, 0), Position(level.Player));
     }
 
     [Fact]
-    public void Job02_ArrowKeySlidesToTheFarthestOpenCell_AWallBesideMeansNoMove()
+    public void ArrowKeySlidesToTheFarthestOpenCell_AWallBesideMeansNoMove()
     {
         Play("left", "down", "wait 0.5");
         Assert.Equal(new Vector3(1, 1, 0), Position(level.Player));
@@ -73,7 +73,7 @@ public class GameTests : IDisposable
     }
 
     [Fact]
-    public void Job03_SwipeSlidesAlongItsLargerAxis_AndBeatsAHeldKey()
+    public void SwipeSlidesAlongItsLargerAxis_AndBeatsAHeldKey()
     {
         Input.axes["Horizontal"] = 1;
         Play("swipe 30 200", "wait 2");
@@ -84,7 +84,7 @@ public class GameTests : IDisposable
     }
 
     [Fact]
-    public void Job04_SpriteFacesTheSlide_AndDownStandingStill()
+    public void SpriteFacesTheSlide_AndDownStandingStill()
     {
         Play("right", "wait 0.1");
         Assert.Same(player.Right, player.rend.sprite);
@@ -93,7 +93,7 @@ public class GameTests : IDisposable
     }
 
     [Fact]
-    public void Job05_SkeletonWalksItsWaypointsInOrder_RoundAndRound()
+    public void SkeletonWalksItsWaypointsInOrder_RoundAndRound()
     {
         Vector3[] waypoints = { new Vector3(7, 1, 0), new Vector3(10, 1, 0), new Vector3(10, 2, 0), new Vector3(7, 2, 0) };
         List<Vector3> reached = new List<Vector3>();
@@ -108,7 +108,7 @@ public class GameTests : IDisposable
     }
 
     [Fact]
-    public void Job06_FollowerStepsEveryHalfSecondAlongTheCostMatrixToThePlayer()
+    public void FollowerStepsEveryHalfSecondAlongTheCostMatrixToThePlayer()
     {
         level.Follower.GetComponent<FollowerEnemy>().StartX = 10;
         level.Follower.GetComponent<FollowerEnemy>().StartY = 1;
@@ -125,7 +125,7 @@ public class GameTests : IDisposable
     }
 
     [Fact]
-    public void Job07_ContactTakesHitPoints_ShownOnTheHudAndSaved()
+    public void ContactTakesHitPoints_ShownOnTheHudAndSaved()
     {
         level.Skeleton.GetComponent<SkeletonBehavior>().DamageDealt = 2;
         level.Skeleton.transform.position = Position(level.Player);
@@ -135,7 +135,7 @@ public class GameTests : IDisposable
     }
 
     [Fact]
-    public void Job08_LosingTheLastHitPointCostsALife_RefillsAndRespawns()
+    public void LosingTheLastHitPointCostsALife_RefillsAndRespawns()
     {
         Reload(health: 1);
         Play("right", "wait 2");
@@ -150,7 +150,7 @@ public class GameTests : IDisposable
     }
 
     [Fact]
-    public void Job09_LosingTheLastLifePlaysTheDeath_FadesAndStartsAgainWiped()
+    public void LosingTheLastLifePlaysTheDeath_FadesAndStartsAgainWiped()
     {
         Reload(health: 1, lives: 1);
         Hit();
@@ -167,7 +167,7 @@ public class GameTests : IDisposable
     }
 
     [Fact]
-    public void Job10_SavedHitPointsAndLivesAreReadAtStart()
+    public void SavedHitPointsAndLivesAreReadAtStart()
     {
         Reload(health: 1, lives: 3);
         Play("wait 0.1");
@@ -177,7 +177,7 @@ public class GameTests : IDisposable
     }
 
     [Fact]
-    public void Job11_BombDestroysNearEnemiesAfterItsFuse_ThenItself()
+    public void BombDestroysNearEnemiesAfterItsFuse_ThenItself()
     {
         level.Follower.GetComponent<FollowerEnemy>().StartY = 3;
         level.Follower.GetComponent<FollowerEnemy>().StartX = 1;
@@ -190,7 +190,7 @@ public class GameTests : IDisposable
     }
 
     [Fact]
-    public void Job12_FreezePickUpStopsTheEnemiesFiveSeconds_Once()
+    public void FreezePickUpStopsTheEnemiesFiveSeconds_Once()
     {
         level.Pickup.transform.position = new Vector3(1, 1, 0);
         Play("wait 0.1");
@@ -208,7 +208,7 @@ public class GameTests : IDisposable
     }
 
     [Fact]
-    public void Job13_FinishTileFadesTheScreenHalfASecondLater()
+    public void FinishTileFadesTheScreenHalfASecondLater()
     {
         level.Finish.transform.position = new Vector3(1, 1, 0);
         Play("wait 0.4");
